@@ -1,0 +1,13 @@
+namespace ObnoTec.Framework
+{
+	/// <summary>
+	///   A screen that is shown in an external window
+	/// </summary>
+	public interface IWindow<T> : IWindow, IScreen
+	{
+		/// <summary>
+		///   Get the windows resulting action
+		/// </summary>
+		T Result { get; }
+	}
+}
