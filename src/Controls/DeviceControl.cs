@@ -1,3 +1,5 @@
+using System;
+
 namespace ObnoTec.Controls
 {
 	/// <summary>
@@ -9,4 +11,18 @@ namespace ObnoTec.Controls
 	/// Handler raised when a device control draws.
 	/// </summary>
 	public delegate void DrawEventHandler(object sender, DrawEventArgs e);
+
+	/// <summary>
+	/// Arguments of a device event.
+	/// </summary>
+	public class DeviceEventArgs : EventArgs
+	{
+	}
+
+	/// <summary>
+	/// Arguments of a draw event.
+	/// </summary>
+	public class DrawEventArgs : EventArgs
+	{
+	}
 }

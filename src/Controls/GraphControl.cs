@@ -1,3 +1,5 @@
+using System;
+
 namespace ObnoTec.Controls
 {
 	/// <summary>
@@ -9,6 +11,20 @@ namespace ObnoTec.Controls
 	/// Handler for indicator events on a graph.
 	/// </summary>
 	public delegate void GraphIndicatorEventHandler(object sender, GraphIndicatorEventArgs e);
+
+	/// <summary>
+	/// Arguments of a marker event.
+	/// </summary>
+	public class MarkerEventArgs : EventArgs
+	{
+	}
+
+	/// <summary>
+	/// Arguments of an indicator event.
+	/// </summary>
+	public class GraphIndicatorEventArgs : EventArgs
+	{
+	}
 
 	/// <summary>
 	/// Tracks a GDI drawing context through idle, drawing and ready states.

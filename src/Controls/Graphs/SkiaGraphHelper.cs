@@ -1183,9 +1183,9 @@ namespace ObnoTec.Controls.Graphs
             // NonOffsetX ignores the scroll offset, so this X only matches the dot when the offset
             // is zero or the canvas is already translated by it.
             double textX = p.NonOffsetX - measW / 2;
-            float  textY = p.Y - textHeight - 10;
-            // The tooltip sits 10 px above the point and is clamped to keep 2 px from the top and
-            // bottom.
+            // GraphPoint.Y is measured from the bottom edge, so it is flipped here. The tooltip
+            // sits 10 px above the point and is clamped to keep 2 px from the top and bottom.
+            float  textY = height - p.Y - textHeight - 10;
             textY = Math.Max(2f, Math.Min(textY, height - textHeight - 2f));
 
             canvas.DrawRect((float)textX - 2, textY, measW + 4, textHeight + 2, bgPaint);
