@@ -12,12 +12,12 @@ namespace ObnoTec.Controls.Graphs
     /// </summary>
     public class GraphBaseControl
     {
-        private static readonly SKColor WorkColor = new SKColor(0x2E, 0x7D, 0x32);
-        private static readonly SKColor RestColor = new SKColor(0x15, 0x65, 0xC0);
-        private static readonly SKColor RegaColor = new SKColor(0x8E, 0x24, 0xAA);
-        private static readonly SKColor RangeColor = new SKColor(0x90, 0xA4, 0xAE, 0x80);
-        private static readonly SKColor ThresholdColor = new SKColor(0xD3, 0x2F, 0x2F);
-        private static readonly SKColor[] StimColors =
+        internal static readonly SKColor WorkColor = new SKColor(0x2E, 0x7D, 0x32);
+        internal static readonly SKColor RestColor = new SKColor(0x15, 0x65, 0xC0);
+        internal static readonly SKColor RegaColor = new SKColor(0x8E, 0x24, 0xAA);
+        internal static readonly SKColor RangeColor = new SKColor(0x90, 0xA4, 0xAE, 0x80);
+        internal static readonly SKColor ThresholdColor = new SKColor(0xD3, 0x2F, 0x2F);
+        internal static readonly SKColor[] StimColors =
         {
             new SKColor(0x00, 0x89, 0x7B, 0x99),
             new SKColor(0x5E, 0x35, 0xB1, 0x99),
