@@ -38,7 +38,8 @@ namespace ObnoTec.Tests
 		{
 			var graph = NewGraph();
 			graph.EnableHoverDots = true;
-			graph.DataSource = new[] { S(10, 75), S(20, 75), S(30, 75) };
+			graph.Offset = 5;
+			graph.DataSource = new[] { S(15, 75), S(25, 75), S(35, 75) };
 			Draw(graph).Dispose();
 			Assert.Equal(2, graph.GraphPoints.Count);
 			graph.HoverPoint = graph.GraphPoints[1];
@@ -150,8 +151,10 @@ namespace ObnoTec.Tests
 				Assert.True(HasDark(bitmap, 104, 3, 140, 17));
 			}
 
+			// A selection over a saved marker, even of another type, leaves it as it is.
 			graph.MarkerStart = 10;
 			graph.MarkerEnd = 5;
+			graph.MarkerType = GraphMarkerType.Photic;
 			using (var bitmap = Draw(graph))
 			{
 				AssertNear(grey, bitmap.GetPixel(150, 200));
