@@ -75,7 +75,8 @@ namespace ObnoTec.Tests
 			using var bitmap = Draw(graph);
 
 			Assert.Equal(GraphBaseControl.ThresholdColor, bitmap.GetPixel(200, 300));
-			Assert.Equal(GraphBaseControl.ThresholdColor, bitmap.GetPixel(401, 200));
+			Assert.Equal(GraphBaseControl.ThresholdColor, bitmap.GetPixel(399, 200));
+			Assert.Equal(SKColors.White, bitmap.GetPixel(401, 200));
 			Assert.Equal(GraphBaseControl.ThresholdColor, bitmap.GetPixel(600, 100));
 			Assert.Equal(SKColors.White, bitmap.GetPixel(200, 100));
 			Assert.Equal(SKColors.White, bitmap.GetPixel(600, 300));
@@ -90,6 +91,8 @@ namespace ObnoTec.Tests
 			using (var bitmap = Draw(graph))
 			{
 				Assert.Equal(SKColors.Black, bitmap.GetPixel(200, 300));
+				Assert.Equal(SKColors.Black, bitmap.GetPixel(599, 300));
+				Assert.Equal(SKColors.White, bitmap.GetPixel(601, 300));
 				Assert.True(HasDark(bitmap, 185, 2, 198, 16));
 				Assert.False(HasDark(bitmap, 222, 0, 238, 20));
 			}

@@ -544,7 +544,7 @@ namespace ObnoTec.Controls.Graphs
             float width = (float)graph.ActualWidth + thickness;
             float height = (float)graph.ActualHeight;
             var workRestColor = SKColors.Black;
-            float maxX = (float)(width / graph.ScaleX);
+            float maxX = (float)(graph.ActualWidth / graph.ScaleX);
             float offset = (float)graph.Offset;
 
             foreach (var point in points)
@@ -585,7 +585,7 @@ namespace ObnoTec.Controls.Graphs
             float width = (float)graph.ActualWidth + thickness;
             float height = (float)graph.ActualHeight;
             SKPoint ConvertPoint(SKPoint p) => new SKPoint(p.X, height - p.Y); // Flip Y
-            float maxX = (float)(width / graph.ScaleX);
+            float maxX = (float)(graph.ActualWidth / graph.ScaleX);
             float maxY = (float)(height / graph.ScaleY);
             float offset = (float)currentOffset;
 
