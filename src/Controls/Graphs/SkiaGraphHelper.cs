@@ -88,8 +88,8 @@ namespace ObnoTec.Controls.Graphs
                         fillPath.LineTo(currentFillPoints[j]);
                     }
                     var last = currentFillPoints[currentFillPoints.Count - 1];
-                    fillPath.LineTo(last.X, (float)height);
-                    fillPath.LineTo(currentFillPoints[0].X, (float)height);
+                    fillPath.LineTo(last.X, height);
+                    fillPath.LineTo(currentFillPoints[0].X, height);
                     fillPath.Close();
 
                     fillSegments.Add(new SkiaFillSegment(fillPath, currentFillColor));
@@ -140,8 +140,8 @@ namespace ObnoTec.Controls.Graphs
                 float y0 = (float)point0.Value;
                 float y1 = (float)point1.Value;
 
-                var p0 = new SKPoint((float)(maxX * (t0 - offset)), (float)(height - maxY * y0));
-                var p1 = new SKPoint((float)(maxX * (t1 - offset)), (float)(height - maxY * y1));
+                var p0 = new SKPoint(maxX * (t0 - offset), height - maxY * y0);
+                var p1 = new SKPoint(maxX * (t1 - offset), height - maxY * y1);
 
                 // Samples are taken to be in time order, so the first segment that starts past the
                 // right edge ends the loop and marks the series as not drawn to its end.
@@ -202,7 +202,7 @@ namespace ObnoTec.Controls.Graphs
                     var dotPos = new GraphPoint
                     {
                         X = p0.X,
-                        Y = (float)height - p0.Y,
+                        Y = height - p0.Y,
                         Value = y0,
                         NonOffsetX = t0 * maxX
                     };
@@ -320,12 +320,12 @@ namespace ObnoTec.Controls.Graphs
                 SKColor color = GetColor(type0, regaColor, workColor, restColor);
 
                 var p0 = new SKPoint(
-                    (float)(maxX * (t0 - offset)),
-                    (float)(height - maxY * y0)
+                    maxX * (t0 - offset),
+                    height - maxY * y0
                 );
                 var p1 = new SKPoint(
-                    (float)(maxX * (t1 - offset)),
-                    (float)(height - maxY * y1)
+                    maxX * (t1 - offset),
+                    height - maxY * y1
                 );
 
                 if (filled)
@@ -500,12 +500,12 @@ namespace ObnoTec.Controls.Graphs
                 if ((type0 & SampleType.Gap) != SampleType.Gap)
                 {
                     var p0 = new SKPoint(
-                        (float)(maxX * (t0 - offset)),
-                        (float)(maxY * y0)
+                        maxX * (t0 - offset),
+                        maxY * y0
                     );
                     var p1 = new SKPoint(
-                        (float)(maxX * (t1 - offset)),
-                        (float)(maxY * y1)
+                        maxX * (t1 - offset),
+                        maxY * y1
                     );
 
                     // Draw a quad as two triangles, representing the line as a segment
@@ -595,9 +595,7 @@ namespace ObnoTec.Controls.Graphs
             int i = 1;
             for (; i < points.Count; i++)
             {
-                float sampleTime = maxX;
-                var sample = points[i];
-                if (sampleTime * ((float)sample.Time - offset) > 0)
+                if (maxX * ((float)points[i].Time - offset) > 0)
                 {
                     break;
                 }
@@ -680,7 +678,7 @@ namespace ObnoTec.Controls.Graphs
             // Scales intensity so that GraphsMaxStim fills the slice. Higher values are clamped to
             // the slice below.
             float stimFactor = stimHeight / maxStim;
-            float heightPosition = (float)(height - number * stimHeight);
+            float heightPosition = height - number * stimHeight;
 
             float outlinethickness = 2;
             float halfOutlinethickness = outlinethickness / 2;
@@ -720,10 +718,9 @@ namespace ObnoTec.Controls.Graphs
                 }
 
                 float curY = heightPosition - finalCurHeight;
-                float curHeight2 = finalCurHeight;
 
-                if (curHeight2 > 0)
-                    buffer.AddRectangle(curX, curY, curWidth, curHeight2, color);
+                if (finalCurHeight > 0)
+                    buffer.AddRectangle(curX, curY, curWidth, finalCurHeight, color);
                 // Only the first channel paints the shared background, so overlapping channels do
                 // not stack its alpha.
                 if (index == 0)
@@ -782,17 +779,13 @@ namespace ObnoTec.Controls.Graphs
             if (graph.ShowMarkers && markers != null)
             {
                 double mScaleX = width / graph.ScaleX;
-                double mOffset = currentOffset;
 
                 foreach (var gm in markers)
                 {
                     // Marker times are TimeSpans measured in seconds on the same axis as the
                     // sample times.
-                    double start = (gm.StartTime.TotalSeconds - mOffset) * mScaleX;
-                    double end = (gm.EndTime.TotalSeconds - mOffset) * mScaleX;
-
-                    float startX = (float)start;
-                    float endX = (float)end;
+                    float startX = (float)((gm.StartTime.TotalSeconds - currentOffset) * mScaleX);
+                    float endX = (float)((gm.EndTime.TotalSeconds - currentOffset) * mScaleX);
                     float rectWidth = endX - startX;
 
                     // Photic markers use orange and all others grey. The background uses the same
