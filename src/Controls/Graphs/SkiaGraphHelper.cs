@@ -2,7 +2,6 @@ using ObnoTec.Models;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using ObnoTec.Localization;
 using Constants = ObnoTec.Utilities.Constants;
 
@@ -71,7 +70,7 @@ namespace ObnoTec.Controls.Graphs
             List<SKPoint> currentFillPoints = null;
             SKColor currentFillColor = SKColors.Transparent;
 
-            SkiaSharp.SKPath currentStrokePath = null;
+            SKPath currentStrokePath = null;
             SKColor currentStrokeColor = SKColors.Transparent;
 
             // A fill polygon needs at least two line points. It is closed by dropping straight
@@ -81,7 +80,7 @@ namespace ObnoTec.Controls.Graphs
             {
                 if (currentFillPoints != null && currentFillPoints.Count >= 2 && fillSegments != null)
                 {
-                    var fillPath = new SkiaSharp.SKPath { FillType = SKPathFillType.Winding };
+                    var fillPath = new SKPath { FillType = SKPathFillType.Winding };
                     fillPath.MoveTo(currentFillPoints[0]);
                     for (int j = 1; j < currentFillPoints.Count; j++)
                     {
@@ -188,7 +187,7 @@ namespace ObnoTec.Controls.Graphs
                     {
                         FlushStrokeSegment();
                         currentStrokeColor = color;
-                        currentStrokePath = new SkiaSharp.SKPath();
+                        currentStrokePath = new SKPath();
                         currentStrokePath.MoveTo(p0);
                     }
                     currentStrokePath.LineTo(p1);
@@ -894,12 +893,12 @@ namespace ObnoTec.Controls.Graphs
             string endText = Translate.String("End") ?? "End";
             string stopText = Translate.String("EndFinish") ?? "Stop";
 
-            using var paint = new SkiaSharp.SKPaint
+            using var paint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.Black,
+                Color = SKColors.Black,
                 TextSize = 12f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
             // lastX is the right edge of the last drawn label. Starting far to the left lets the
@@ -977,12 +976,12 @@ namespace ObnoTec.Controls.Graphs
 
             double stimHeight = (height - Constants.GraphsTopPadding) / stimCount;
 
-            using var paint = new SkiaSharp.SKPaint
+            using var paint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.Black,
+                Color = SKColors.Black,
                 TextSize = 14f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
             int stim = 0;
@@ -1041,7 +1040,7 @@ namespace ObnoTec.Controls.Graphs
 
                                 // The label sits above the block's peak column height inside this
                                 // channel's slice, and is clamped to stay on screen.
-                                double yPos = height - paint.TextSize - 5 - (stimHeight * (stim + (float)(max / ObnoTec.Utilities.Constants.GraphsMaxStim)));
+                                double yPos = height - paint.TextSize - 5 - (stimHeight * (stim + (float)(max / Constants.GraphsMaxStim)));
                                 yPos = (float)Math.Max(5, Math.Min(yPos, height - paint.TextSize - 5));
 
                                 // Labels that would overlap the previous one on this channel are
@@ -1068,7 +1067,7 @@ namespace ObnoTec.Controls.Graphs
         /// <summary>
         /// Draws stimulation parameter overlays above the graph.
         /// </summary>
-        public static void DrawStimParams(SKCanvas canvas, GraphBaseControl graph, IList<Models.StimSample> samples, float y)
+        public static void DrawStimParams(SKCanvas canvas, GraphBaseControl graph, IList<StimSample> samples, float y)
         {
             if (samples == null || samples.Count == 0) return;
 
@@ -1081,18 +1080,18 @@ namespace ObnoTec.Controls.Graphs
             string rampUpText = Translate.String("RampUp") ?? "Ramp Up";
             string rampDownText = Translate.String("RampDown") ?? "Ramp Down";
 
-            using var paint = new SkiaSharp.SKPaint
+            using var paint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.Black,
+                Color = SKColors.Black,
                 TextSize = 12f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
-            using var bgPaint = new SkiaSharp.SKPaint
+            using var bgPaint = new SKPaint
             {
-                Color = new SkiaSharp.SKColor(255, 255, 255, 200),
-                Style = SkiaSharp.SKPaintStyle.Fill
+                Color = new SKColor(255, 255, 255, 200),
+                Style = SKPaintStyle.Fill
             };
 
             float lineHeight = 16f;
@@ -1100,7 +1099,7 @@ namespace ObnoTec.Controls.Graphs
             foreach (var stim in samples)
             {
                 // Samples of type None carry no settings to show.
-                if (stim.Type == Models.StimType.None) continue;
+                if (stim.Type == StimType.None) continue;
 
                 float xPos = ((float)stim.Time - offset) * maxX;
                 // The wider left margin keeps a box partly visible while its start has scrolled up
@@ -1114,7 +1113,7 @@ namespace ObnoTec.Controls.Graphs
                 };
 
                 // Ramp times are only listed for types other than Pulse and Continuous.
-                if (stim.Type != Models.StimType.Pulse && stim.Type != Models.StimType.Continuous)
+                if (stim.Type != StimType.Pulse && stim.Type != StimType.Continuous)
                 {
                     lines.Add($"{rampUpText}: {stim.RampUp:0.#} sec");
                     lines.Add($"{rampDownText}: {stim.RampDown:0.#} sec");
@@ -1147,7 +1146,7 @@ namespace ObnoTec.Controls.Graphs
         /// <summary>
         /// Draws the hover tooltip label near the hovered point.
         /// </summary>
-        public static void DrawHoverPoint(SkiaSharp.SKCanvas canvas, GraphBaseControl graph)
+        public static void DrawHoverPoint(SKCanvas canvas, GraphBaseControl graph)
         {
             var hover = graph.HoverPoint;
             if (hover == null) return;
@@ -1155,18 +1154,18 @@ namespace ObnoTec.Controls.Graphs
             float height = (float)graph.ActualHeight;
 
             var p = hover.Value;
-            using var textPaint = new SkiaSharp.SKPaint
+            using var textPaint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.Black,
+                Color = SKColors.Black,
                 TextSize = 12f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
-            using var bgPaint = new SkiaSharp.SKPaint
+            using var bgPaint = new SKPaint
             {
-                Color = new SkiaSharp.SKColor(255, 255, 255, 200),
-                Style = SkiaSharp.SKPaintStyle.Fill
+                Color = new SKColor(255, 255, 255, 200),
+                Style = SKPaintStyle.Fill
             };
 
             string text   = p.Value.ToString("0.0") + " µV";
@@ -1190,7 +1189,7 @@ namespace ObnoTec.Controls.Graphs
         /// </summary>
         public static void DrawMarkerHeaders(
             SKCanvas canvas,
-            ObnoTec.Controls.Graphs.GraphBaseControl graph)
+            GraphBaseControl graph)
         {
             if (!graph.ShowMarkers || !graph.MarkerHeaders) return;
             var markers = graph.Markers;
@@ -1200,12 +1199,12 @@ namespace ObnoTec.Controls.Graphs
             float maxX   = (float)(width / graph.ScaleX);
             float offset = (float)graph.Offset;
 
-            using var textPaint = new SkiaSharp.SKPaint
+            using var textPaint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.Black,
+                Color = SKColors.Black,
                 TextSize = 12f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
             // Measure fallback "..." width
@@ -1215,7 +1214,7 @@ namespace ObnoTec.Controls.Graphs
             float lastMarkerX = float.NaN;
 
             // Draw from latest to earliest so later markers have precedence and don't get clipped by earlier ones
-            var sortedMarkers = new System.Collections.Generic.List<ObnoTec.Models.GraphMarker>(markers);
+            var sortedMarkers = new List<GraphMarker>(markers);
             // Sorted newest first: each header is limited to the space before the next marker to
             // its right.
             sortedMarkers.Sort((left, right) => right.StartTime.CompareTo(left.StartTime));
@@ -1290,27 +1289,27 @@ namespace ObnoTec.Controls.Graphs
             float graphCanvasHeight = height - markerHeight;
 
             // Dark colour: #222
-            using var darkPaint = new SkiaSharp.SKPaint
+            using var darkPaint = new SKPaint
             {
-                Color = new SkiaSharp.SKColor(0x22, 0x22, 0x22),
-                Style = SkiaSharp.SKPaintStyle.Fill,
+                Color = new SKColor(0x22, 0x22, 0x22),
+                Style = SKPaintStyle.Fill,
                 IsAntialias = false
             };
 
             // Label background fill: same dark
-            using var labelBgPaint = new SkiaSharp.SKPaint
+            using var labelBgPaint = new SKPaint
             {
-                Color = new SkiaSharp.SKColor(0x22, 0x22, 0x22),
-                Style = SkiaSharp.SKPaintStyle.Fill
+                Color = new SKColor(0x22, 0x22, 0x22),
+                Style = SKPaintStyle.Fill
             };
 
             // Text paint (white on the dark label background)
-            using var textPaint = new SkiaSharp.SKPaint
+            using var textPaint = new SKPaint
             {
-                Color = SkiaSharp.SKColors.White,
+                Color = SKColors.White,
                 TextSize = 12f,
                 IsAntialias = true,
-                Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
             };
 
             foreach (var indicator in indicators)
@@ -1365,13 +1364,13 @@ namespace ObnoTec.Controls.Graphs
                 float xMarkY = localY - 14f;
                 const float xSize = 5f;
 
-                using var xPaint = new SkiaSharp.SKPaint
+                using var xPaint = new SKPaint
                 {
-                    Color = new SkiaSharp.SKColor(0x66, 0x66, 0x66),
+                    Color = new SKColor(0x66, 0x66, 0x66),
                     StrokeWidth = 1.5f,
                     IsAntialias = true,
-                    Style = SkiaSharp.SKPaintStyle.Stroke,
-                    StrokeCap = SkiaSharp.SKStrokeCap.Round
+                    Style = SKPaintStyle.Stroke,
+                    StrokeCap = SKStrokeCap.Round
                 };
 
                 float cx = xMarkX + xSize;
@@ -1385,12 +1384,12 @@ namespace ObnoTec.Controls.Graphs
                 // ----------------------------------------------------------
                 if (!string.IsNullOrEmpty(indicator.Comments))
                 {
-                    using var commentPaint = new SkiaSharp.SKPaint
+                    using var commentPaint = new SKPaint
                     {
-                        Color = SkiaSharp.SKColors.Black,
+                        Color = SKColors.Black,
                         TextSize = 12f,
                         IsAntialias = true,
-                        Typeface = SkiaSharp.SKTypeface.FromFamilyName("Arial", SkiaSharp.SKFontStyle.Normal)
+                        Typeface = SKTypeface.FromFamilyName("Arial", SKFontStyle.Normal)
                     };
                     canvas.DrawText(indicator.Comments, xMarkX + 18, xMarkY + 10, commentPaint);
                 }
