@@ -341,16 +341,16 @@ namespace ObnoTec.Controls.Graphs
                 }
 
                 // Line thickness logic
-                float normalX = p1.X - p0.X;
-                float normalY = p1.Y - p0.Y;
+                float directionX = p1.X - p0.X;
+                float directionY = p1.Y - p0.Y;
                 // Two samples at the same screen point give length 0, and the perpendicular offset
                 // below then becomes NaN.
-                float length = (float)Math.Sqrt(normalX * normalX + normalY * normalY);
+                float length = (float)Math.Sqrt(directionX * directionX + directionY * directionY);
                 // Perpendicular vector
-                float offsetX = (-normalY) / length * halfThickness;
+                float offsetX = (-directionY) / length * halfThickness;
                 // The unit normal times half the thickness gives the two edges of the ribbon.
                 // Example: a horizontal segment with thickness 4 offsets the edges by ±2 px in Y.
-                float offsetY = normalX / length * halfThickness;
+                float offsetY = directionX / length * halfThickness;
 
                 var line0 = new SKPoint(p0.X + offsetX, p0.Y + offsetY);
                 var line1 = new SKPoint(p0.X - offsetX, p0.Y - offsetY);
@@ -359,7 +359,7 @@ namespace ObnoTec.Controls.Graphs
 
                 // dx/dy is used only for its sign, which decides on which side of the bend the
                 // join triangle goes. For a horizontal segment it is ±infinity.
-                float pBackTangent = normalX / normalY;
+                float pBackTangent = directionX / directionY;
 
                 // Draw the line as two triangles
                 lineBuffer.AddTriangle(line0, line2, line3, color);
@@ -481,7 +481,6 @@ namespace ObnoTec.Controls.Graphs
             int i = SampleHelper.FindFirst(maxX, offset, thickness, points);
             int len = SampleHelper.FindLast(width, maxX, offset, thickness, points);
 
-            bool prevHasPrev = i > 0 && !points[i - 1].Type.HasFlag(SampleType.Gap);
             if (len != points.Count - 1)
                 drawnToEnd = false;
 
@@ -494,7 +493,6 @@ namespace ObnoTec.Controls.Graphs
                 float y0 = (float)point0.Value;
                 float y1 = (float)point1.Value;
                 SampleType type0 = point0.Type;
-                SampleType type1 = point1.Type;
 
                 if ((type0 & SampleType.Gap) != SampleType.Gap)
                 {
@@ -508,12 +506,12 @@ namespace ObnoTec.Controls.Graphs
                     );
 
                     // Draw a quad as two triangles, representing the line as a segment
-                    var p0_line0 = new SKPoint(0, halfThickness);
+                    var edgeOffset = new SKPoint(0, halfThickness);
 
-                    var line0 = new SKPoint(p0.X + p0_line0.X, p0.Y + p0_line0.Y);
-                    var line1 = new SKPoint(p0.X - p0_line0.X, p0.Y - p0_line0.Y);
-                    var line2 = new SKPoint(p1.X + p0_line0.X, p1.Y + p0_line0.Y);
-                    var line3 = new SKPoint(p1.X - p0_line0.X, p1.Y - p0_line0.Y);
+                    var line0 = new SKPoint(p0.X + edgeOffset.X, p0.Y + edgeOffset.Y);
+                    var line1 = new SKPoint(p0.X - edgeOffset.X, p0.Y - edgeOffset.Y);
+                    var line2 = new SKPoint(p1.X + edgeOffset.X, p1.Y + edgeOffset.Y);
+                    var line3 = new SKPoint(p1.X - edgeOffset.X, p1.Y - edgeOffset.Y);
                     // Draw the line
                     buffer.AddTriangle(line0, line2, line3, lineColor);
                     buffer.AddTriangle(line0, line3, line1, lineColor);
@@ -681,7 +679,7 @@ namespace ObnoTec.Controls.Graphs
 
             float outlinethickness = 2;
             float halfOutlinethickness = outlinethickness / 2;
-            float fullHalfThicknessHack = 0.0f;
+            float previousNextHeight = 0.0f;
 
             int si = 1;
             for (; si < points.Count; si++)
@@ -727,18 +725,18 @@ namespace ObnoTec.Controls.Graphs
 
                 // The left edge is only drawn when the previous column ended at zero height.
                 // Otherwise the previous column's right edge already drew this side.
-                if (fullHalfThicknessHack == 0)
+                if (previousNextHeight == 0)
                 {
                     outlineBuffer.AddRectangle(curX - halfOutlinethickness, heightPosition - finalCurHeight - halfOutlinethickness,
                         outlinethickness, finalCurHeight + outlinethickness, color);
                 }
 
-                float upDownY = heightPosition - halfOutlinethickness;
-                outlineBuffer.AddRectangle(curX - halfOutlinethickness, upDownY,
+                float bottomY = heightPosition - halfOutlinethickness;
+                outlineBuffer.AddRectangle(curX - halfOutlinethickness, bottomY,
                     curWidth + outlinethickness, outlinethickness, color);
 
-                float nextY = heightPosition - finalCurHeight - halfOutlinethickness;
-                outlineBuffer.AddRectangle(curX - halfOutlinethickness, nextY,
+                float topY = heightPosition - finalCurHeight - halfOutlinethickness;
+                outlineBuffer.AddRectangle(curX - halfOutlinethickness, topY,
                     curWidth + outlinethickness, outlinethickness, color);
 
                 float curVertMax = Math.Max(finalCurHeight, finalNextHeight);
@@ -752,7 +750,7 @@ namespace ObnoTec.Controls.Graphs
 
                 // Remembers the next height, so the following column knows whether its left edge
                 // is already drawn.
-                fullHalfThicknessHack = finalNextHeight;
+                previousNextHeight = finalNextHeight;
             }
         }
 
