@@ -772,7 +772,7 @@ namespace ObnoTec.Controls.Graphs
             float lineWidth = 2.0f;
             float markerHeight = (float)Constants.GraphsMarkerHeight;
 
-            // 1. Draw saved markers
+            // Draw saved markers
             if (graph.ShowMarkers && markers != null)
             {
                 double mScaleX = width / graph.ScaleX;
@@ -809,7 +809,7 @@ namespace ObnoTec.Controls.Graphs
                 }
             }
 
-            // 2. Draw current marker selection
+            // Draw current marker selection
             if (markerStart >= 0 && markerEnd >= 0)
             {
                 double start = Math.Min(markerStart, markerEnd);
@@ -1321,23 +1321,17 @@ namespace ObnoTec.Controls.Graphs
                 // Indicators above the scale or below zero are skipped entirely.
                 if (localY < markerHeight || localY > height) continue; // off screen
 
-                // ----------------------------------------------------------
-                // 1. Full-width thin line
-                // ----------------------------------------------------------
+                // Full-width thin line
                 canvas.DrawRect(0, localY - 1, width, 2, darkPaint);
 
-                // ----------------------------------------------------------
-                // 2. Label rectangle at left edge (30 px wide, 21 px tall)
-                // ----------------------------------------------------------
+                // Label rectangle at left edge (30 px wide, 21 px tall)
                 const float labelW = 30f;
                 const float labelH = 21f;
                 float labelTop = localY - labelH / 2f;
 
                 canvas.DrawRect(0, labelTop, labelW, labelH, labelBgPaint);
 
-                // ----------------------------------------------------------
-                // 3. Value text centred in the label rectangle
-                // ----------------------------------------------------------
+                // Value text centred in the label rectangle
                 string valueText;
                 // Decimals shrink as the value grows, so the text stays short enough for the 30 px
                 // label.
@@ -1355,9 +1349,7 @@ namespace ObnoTec.Controls.Graphs
                 float textY = labelTop + (labelH + textPaint.TextSize) / 2f - 2f;
                 canvas.DrawText(valueText, textX, textY, textPaint);
 
-                // ----------------------------------------------------------
-                // 4. Reset / X marker at (labelW+5, localY-14)
-                // ----------------------------------------------------------
+                // Reset / X marker at (labelW+5, localY-14)
                 float xMarkX = labelW + 5f;
                 float xMarkY = localY - 14f;
                 const float xSize = 5f;
@@ -1377,9 +1369,7 @@ namespace ObnoTec.Controls.Graphs
                 canvas.DrawLine(cx - xSize, cy - xSize, cx + xSize, cy + xSize, xPaint);
                 canvas.DrawLine(cx + xSize, cy - xSize, cx - xSize, cy + xSize, xPaint);
 
-                // ----------------------------------------------------------
-                // 5. Comment text next to X marker
-                // ----------------------------------------------------------
+                // Comment text next to X marker
                 if (!string.IsNullOrEmpty(indicator.Comments))
                 {
                     using var commentPaint = new SKPaint
